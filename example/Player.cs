@@ -16,14 +16,26 @@ public static class Player
 {
     public const float FrameStep = 0.02f;
 
+    private static bool sceneLoaded;
+
     /// <summary>The game as it starts: the server's public games open, then the main menu loads.</summary>
     public static void Start()
     {
         Scenes.Register();
+        SceneManager.sceneLoaded += (scene, mode) => sceneLoaded = true;
         Engine.Invoke(GameServer.OpenPublicGames);
-        Engine.Invoke(() => SceneManager.LoadScene(Scenes.MainMenu));
-        // The first frame runs before a player can tap anything.
-        Engine.Step(FrameStep);
+        Act(() => SceneManager.LoadScene(Scenes.MainMenu));
+    }
+
+    /// <summary>Runs what the player does; a scene it loads shows its first frame before the next tap.</summary>
+    static void Act(Action action)
+    {
+        Engine.Invoke(action);
+        if (sceneLoaded)
+        {
+            sceneLoaded = false;
+            Engine.Step(FrameStep);
+        }
     }
 
     /// <summary>Runs one command; returns what it prints, if anything.</summary>
@@ -75,7 +87,7 @@ public static class Player
             return "no method " + target + " to click\n";
         }
         object[] arguments = method.GetParameters().Length == 0 ? new object[0] : new object[] { argument };
-        Engine.Invoke(() =>
+        Act(() =>
         {
             try
             {
@@ -97,7 +109,7 @@ public static class Player
         {
             return "no input field is shown\n";
         }
-        Engine.Invoke(() => field.text = text);
+        Act(() => field.text = text);
         return null;
     }
 
@@ -138,6 +150,10 @@ public static class Player
             {
                 screen.Append(go.name + " [playing]: " + audio.clip.name).Append('\n');
             }
+        }
+        if (GUIUtility.systemCopyBuffer.Length > 0)
+        {
+            screen.Append("[clipboard]: " + GUIUtility.systemCopyBuffer).Append('\n');
         }
         return screen.ToString();
     }

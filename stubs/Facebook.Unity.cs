@@ -165,7 +165,7 @@ namespace Facebook.Unity
 
         public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
-            Debug.Log("Facebook stand-in: the share dialog would post the link " + contentURL + " " + contentTitle + " " + contentDescription);
+            Debug.Log("Facebook stand-in: the share dialog would post the link " + contentURL);
             Result result = new Result { PostId = Guid.NewGuid().ToString("N") };
             Engine.Post(() => callback?.Invoke(result));
         }

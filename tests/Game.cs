@@ -81,7 +81,9 @@ static class Game
         return FirebaseDatabase.DefaultInstance.GetReference(path).GetValueAsync().Result.Value;
     }
 
-    public static FirebaseManager Firebase => UnityEngine.Object.FindObjectOfType<FirebaseManager>();
+    public static FirebaseManager Manager => UnityEngine.Object.FindObjectOfType<FirebaseManager>();
+
+    public static string UserId => Manager.GetUserId();
 
     public static string[] Card()
     {
@@ -98,11 +100,21 @@ static class Game
         return Db("multigames/currentLobbyGame") + code;
     }
 
-    /// <summary>From the lobby to GO: the rest of the lobby's countdown, then five seconds.</summary>
-    public static void WaitForRound(float lobbySeconds = 61f)
+    /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>
+    public static void WaitUntil(Func<bool> condition, float seconds)
     {
-        Wait(lobbySeconds + 5.1f);
-        Assert.Equal("GO", Text("Countdown Number"));
+        for (float waited = 0f; !condition(); waited += Player.FrameStep)
+        {
+            Assert.True(waited < seconds, "waited " + seconds + " seconds in vain");
+            Engine.Step(Player.FrameStep);
+        }
+    }
+
+    /// <summary>Through the rest of the lobby's countdown and the round's five seconds, to GO.</summary>
+    public static void WaitForRound()
+    {
+        WaitUntil(() => Shown("Lobby Canvas") == null, 65f);
+        WaitUntil(() => Text("Countdown Number") == "GO", 5.1f);
     }
 
     /// <summary>Types the words of the card's first row, one at a time.</summary>
