@@ -138,7 +138,7 @@ public static class Player
             InputField input = go.GetComponent<InputField>();
             if (input != null)
             {
-                screen.Append(go.name + " [input]: " + input.text + (input.interactable ? string.Empty : " (disabled)")).Append('\n');
+                screen.Append(go.name + " [input]: " + input.text + (input.isFocused ? " (focused)" : string.Empty)).Append('\n');
             }
             Image image = go.GetComponent<Image>();
             if (image != null && image.sprite)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Firebase.Auth;
 using Firebase.Database;
 using UnityEngine;
@@ -46,7 +47,7 @@ public class FirebaseManager : MonoBehaviour
 
         if (user == null)
         {
-            SignInAsGuest();
+            SignInAsGuest(null);
         }
         else
         {
@@ -55,22 +56,36 @@ public class FirebaseManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The guest's id is kept in PlayerPrefs; the record is read once the sign-in is done.
+    /// The guest's id is kept in PlayerPrefs; once the sign-in is done the record is read and
+    /// onSignedIn, if any, is called.
     /// </summary>
-    private void SignInAsGuest()
+    private void SignInAsGuest(Action onSignedIn)
     {
         auth.SignInAnonymouslyAsync().ContinueWith(task =>
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (HasFailed(task, "SignInAnonymouslyAsync"))
             {
-                Debug.LogError("SignInAnonymouslyAsync encountered an error: " + task.Exception);
                 return;
             }
 
             user = task.Result;
             PlayerPrefsManager.SetGuestUserId(user.UserId);
             ReadPlayerRecord();
+            if (onSignedIn != null)
+            {
+                onSignedIn();
+            }
         });
+    }
+
+    private bool HasFailed(Task task, string operation)
+    {
+        if (task.IsFaulted || task.IsCanceled)
+        {
+            Debug.LogError(operation + " encountered an error: " + task.Exception);
+            return true;
+        }
+        return false;
     }
 
     private void ReadPlayerRecord()
@@ -79,9 +94,8 @@ public class FirebaseManager : MonoBehaviour
             .GetReference("users/" + user.UserId)
             .GetValueAsync().ContinueWith(task =>
             {
-                if (task.IsFaulted)
+                if (HasFailed(task, "Reading the player's record"))
                 {
-                    Debug.LogError("There was an error reading the player's record");
                     return;
                 }
 
@@ -112,13 +126,7 @@ public class FirebaseManager : MonoBehaviour
 
     public void UpdateDisplayName(string displayName)
     {
-        user.UpdateUserProfileAsync(new UserProfile { DisplayName = displayName }).ContinueWith(task =>
-        {
-            if (task.IsFaulted)
-            {
-                Debug.LogError("UpdateUserProfileAsync encountered an error: " + task.Exception);
-            }
-        });
+        user.UpdateUserProfileAsync(new UserProfile { DisplayName = displayName }).ContinueWith(task => HasFailed(task, "UpdateUserProfileAsync"));
     }
 
     public void UseFBCredentialWithFirebase(string accessToken)
@@ -126,9 +134,8 @@ public class FirebaseManager : MonoBehaviour
         Credential credential = FacebookAuthProvider.GetCredential(accessToken);
         auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (HasFailed(task, "SignInWithCredentialAsync"))
             {
-                Debug.LogError("SignInWithCredentialAsync encountered an error: " + task.Exception);
                 return;
             }
 
@@ -146,9 +153,8 @@ public class FirebaseManager : MonoBehaviour
         Credential credential = FacebookAuthProvider.GetCredential(accessToken);
         user.LinkWithCredentialAsync(credential).ContinueWith(task =>
         {
-            if (task.IsFaulted || task.IsCanceled)
+            if (HasFailed(task, "LinkWithCredentialAsync"))
             {
-                Debug.LogError("LinkWithCredentialAsync encountered an error: " + task.Exception);
                 return;
             }
 
@@ -181,20 +187,7 @@ public class FirebaseManager : MonoBehaviour
             FacebookManager.Instance.LogOut();
         }
         PlayerPrefsManager.ClearFBAccessToken();
-
-        auth.SignInAnonymouslyAsync().ContinueWith(task =>
-        {
-            if (task.IsFaulted || task.IsCanceled)
-            {
-                Debug.LogError("SignInAnonymouslyAsync encountered an error: " + task.Exception);
-                return;
-            }
-
-            user = task.Result;
-            PlayerPrefsManager.SetGuestUserId(user.UserId);
-            ReadPlayerRecord();
-            SceneManager.LoadScene("01 Main Menu");
-        });
+        SignInAsGuest(() => SceneManager.LoadScene("01 Main Menu"));
     }
 
     public int GetRemovedAds()

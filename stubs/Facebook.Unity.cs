@@ -106,7 +106,11 @@ namespace Facebook.Unity
         {
             Account account = DeviceAccount();
             Result result = new Result();
-            if (account == null)
+            if (!IsInitialized)
+            {
+                result.Error = "FB.Init() has not been called";
+            }
+            else if (account == null)
             {
                 result.Error = "Facebook stand-in: no account is set on this device (" + AccountSetting + ")";
             }

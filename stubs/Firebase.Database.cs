@@ -429,8 +429,6 @@ namespace Firebase.Database
         {
         }
 
-        public string Key => path.Length == 0 ? null : path[path.Length - 1];
-
         public DatabaseReference Child(string pathString)
         {
             return new DatabaseReference(database, path.Concat(FirebaseDatabase.Split(pathString)).ToArray());

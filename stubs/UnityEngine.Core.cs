@@ -103,7 +103,6 @@ namespace UnityEngine
     {
         OSXPlayer = 1,
         IPhonePlayer = 8,
-        Android = 11,
         LinuxPlayer = 13
     }
 
@@ -204,11 +203,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, name = texture.name };
+            return new Sprite { name = texture.name };
         }
     }
 

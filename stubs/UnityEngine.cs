@@ -68,11 +68,6 @@ namespace UnityEngine
                 go.MarkDestroyed();
                 go.transform.SetParent(null);
             }
-            else if (obj is Component component)
-            {
-                component.gameObject.components.Remove(component);
-                component.destroyed = true;
-            }
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -96,7 +91,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public string tag { get; set; } = "Untagged";
-        public GameObject gameObject => this;
 
         public GameObject(string name)
         {
@@ -237,13 +231,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Transform parent { get; private set; }
-        public int childCount => children.Count;
         public Transform root => parent == null ? this : parent.root;
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

@@ -100,6 +100,17 @@ static class Game
         return Db("multigames/currentLobbyGame") + code;
     }
 
+    /// <summary>From the main menu: creates a private game with that code and joins it as its host.</summary>
+    public static void HostPrivateGame(string code)
+    {
+        Click("MenuManager.OpenPrivateGamesMenu");
+        Type(code);
+        Click("PartyPlayManager.OnCreatePrivateButtonPress");
+        Wait(0.1f);
+        Click("PartyPlayManager.OnJoinPrivateButtonPress");
+        Wait(0.1f);
+    }
+
     /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>
     public static void WaitUntil(Func<bool> condition, float seconds)
     {

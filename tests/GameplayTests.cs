@@ -37,12 +37,7 @@ public class GameplayTests
         Assert.Equal("2 players", Text("Player Count"));
 
         Click("TingoLobbyManager.ExitLobby");
-        Click("MenuManager.OpenPrivateGamesMenu");
-        Type("myparty1");
-        Click("PartyPlayManager.OnCreatePrivateButtonPress");
-        Wait(0.1f);
-        Click("PartyPlayManager.OnJoinPrivateButtonPress");
-        Wait(0.1f);
+        HostPrivateGame("myparty1");
         Assert.NotNull(Shown("Host Start Button"));
         Assert.Equal("Start a 30 second countdown by pressing the button below when ready.", Text("Lobby Countdown"));
         Click("TingoLobbyManager.OnHostStartPress");
@@ -174,12 +169,7 @@ public class GameplayTests
     public void Job23_APrivateGamesWinnerHasTheServerResetIt()
     {
         Launch();
-        Click("MenuManager.OpenPrivateGamesMenu");
-        Type("myparty1");
-        Click("PartyPlayManager.OnCreatePrivateButtonPress");
-        Wait(0.1f);
-        Click("PartyPlayManager.OnJoinPrivateButtonPress");
-        Wait(0.1f);
+        HostPrivateGame("myparty1");
         Click("TingoLobbyManager.OnHostStartPress");
         string oldWords = string.Join(" ", (List<object>)Db("partyPlay/myparty1/round1Words"));
         WaitForRound();

@@ -317,10 +317,8 @@ public class MainMenuTests
         Assert.Equal("That game is currently being played.", Text("Party Status Text"));
         Assert.Equal("01 Main Menu", Engine.ActiveScene.name);
 
-        Type("party123");
-        Click("PartyPlayManager.OnCreatePrivateButtonPress");
-        Wait(0.1f);
-        Click("PartyPlayManager.OnJoinPrivateButtonPress");
+        Click("MenuManager.ClosePrivateGamesMenu");
+        HostPrivateGame("party123");
         Assert.Equal("02 Gameplay", Engine.ActiveScene.name);
         Assert.Equal("party123", PlayerPrefsManager.GetGameName());
         Assert.Equal((int)GamePlayType.Private, PlayerPrefsManager.GetPartyGame());
