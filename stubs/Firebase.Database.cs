@@ -37,7 +37,7 @@ namespace Firebase.Database
 
         private static FirebaseDatabase instance;
 
-        private readonly Dictionary<string, object> root = new Dictionary<string, object>();
+        private Dictionary<string, object> root = new Dictionary<string, object>();
         private readonly List<KeyValuePair<string, EventHandler<ValueChangedEventArgs>>> handlers = new List<KeyValuePair<string, EventHandler<ValueChangedEventArgs>>>();
 
         public static FirebaseDatabase DefaultInstance => instance ?? (instance = new FirebaseDatabase(Environment.GetEnvironmentVariable(SeedSetting)));
@@ -109,7 +109,14 @@ namespace Firebase.Database
         {
             List<KeyValuePair<string, EventHandler<ValueChangedEventArgs>>> related = handlers.FindAll(h => IsRelated(Split(h.Key), path));
             List<string> before = related.ConvertAll(h => Json(Read(Split(h.Key))));
-            Store(root, path, 0, Normalize(value));
+            if (path.Length == 0)
+            {
+                root = Normalize(value) as Dictionary<string, object> ?? new Dictionary<string, object>();
+            }
+            else
+            {
+                Store(root, path, 0, Normalize(value));
+            }
             for (int i = 0; i < related.Count; i++)
             {
                 if (Json(Read(Split(related[i].Key))) != before[i])
@@ -132,20 +139,9 @@ namespace Firebase.Database
 
         static void Store(Dictionary<string, object> map, string[] path, int depth, object value)
         {
-            if (depth == path.Length - 1 || path.Length == 0)
+            if (depth == path.Length - 1)
             {
-                if (path.Length == 0)
-                {
-                    map.Clear();
-                    if (value is Dictionary<string, object> all)
-                    {
-                        foreach (KeyValuePair<string, object> pair in all)
-                        {
-                            map[pair.Key] = pair.Value;
-                        }
-                    }
-                }
-                else if (value == null)
+                if (value == null)
                 {
                     map.Remove(path[depth]);
                 }
