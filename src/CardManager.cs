@@ -84,8 +84,7 @@ public class CardManager : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		// this was a quick trick to deal with the main thread of the class... theory is that this class is invoked from a non-main thread
-		// and well Unity keep bitching... so unlock this in the update to see the card
+		// The card is filled here, on the main thread, once SetRoundWords has named a round.
 		if(cardToPopulate == -1) {
 			return;
 		}
@@ -419,8 +418,7 @@ public class CardManager : MonoBehaviour {
 				break;
 		}
 
-		// this was a quick trick to deal with the main thread of the class... theory is that this class is invoked from a non-main thread
-		// and well Unity keep bitching... so unlock this in the update to see the card
+		// Update fills the card with these words on its next frame.
 		cardToPopulate = roundNumber;
 	}
 

@@ -29,7 +29,7 @@ public class FBScript : MonoBehaviour
 			Debug.LogError(gameObject + " couldn\'t find FirebaseManager");
 		}
 
-		if(FacebookManager.Instance == null)
+		if(FacebookManager.Instance != null)
 		{
 			FacebookManager.Instance.InitFB();
 		}
@@ -257,9 +257,9 @@ public class FBScript : MonoBehaviour
 
 	private void RefreshCallback(IAccessTokenRefreshResult result)
 	{
-		// The new token is kept only while still logged in; both the in-memory and stored copies
-		// are updated.
-		if (FB.IsLoggedIn)
+		// The new token is kept only when the refresh succeeded while still logged in; both the
+		// in-memory and stored copies are updated.
+		if (FB.IsLoggedIn && result.Error == null)
 		{
 			Debug.Log("Refresh Callback new expiration time: " + result.AccessToken.ExpirationTime.ToString());
 			FacebookManager.Instance.AccessToken = string.Empty + result.AccessToken.TokenString;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -61,7 +62,7 @@ public class FirebaseManager : MonoBehaviour
     /// </summary>
     private void SignInAsGuest(Action onSignedIn)
     {
-        auth.SignInAnonymouslyAsync().ContinueWith(task =>
+        auth.SignInAnonymouslyAsync().ContinueWithOnMainThread(task =>
         {
             if (HasFailed(task, "SignInAnonymouslyAsync"))
             {
@@ -132,7 +133,7 @@ public class FirebaseManager : MonoBehaviour
     public void UseFBCredentialWithFirebase(string accessToken)
     {
         Credential credential = FacebookAuthProvider.GetCredential(accessToken);
-        auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
+        auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
         {
             if (HasFailed(task, "SignInWithCredentialAsync"))
             {
@@ -151,7 +152,7 @@ public class FirebaseManager : MonoBehaviour
     public void UseGuestFBCredentialWithFirebase(string accessToken)
     {
         Credential credential = FacebookAuthProvider.GetCredential(accessToken);
-        user.LinkWithCredentialAsync(credential).ContinueWith(task =>
+        user.LinkWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
         {
             if (HasFailed(task, "LinkWithCredentialAsync"))
             {

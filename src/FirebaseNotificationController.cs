@@ -28,4 +28,9 @@ using Firebase.Messaging;
    public void OnMessageReceived(object sender, MessageReceivedEventArgs e) {
        Debug.LogError("Received a new message from: " + e.Message.From);
    }
+
+   public void OnDestroy() {
+       FirebaseMessaging.TokenReceived -= OnTokenReceived;
+       FirebaseMessaging.MessageReceived -= OnMessageReceived;
+   }
 }

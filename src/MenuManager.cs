@@ -49,12 +49,12 @@ public class MenuManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the panel only; the countdown stops only through
-    /// PartyPlayManager.ClosePublicLobbyMenu.
+    /// Hides the panel and stops the lobby countdown.
     /// </summary>
     public void ClosePublicGamesMenu()
     {
         publicMenu.SetActive(false);
+        partyPlayManager.ClosePublicLobbyMenu();
     }
 
     public void OpenPrivateGamesMenu()

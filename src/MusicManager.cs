@@ -34,12 +34,13 @@ public class MusicManager : MonoBehaviour
         SceneManager.sceneLoaded += OnLoadCallback;
         audioSource = GetComponent<AudioSource>();
         AudioClip music = levelMusicChangeArray[0];
+        // The clip is set even while music is off, so that ToggleMusic has one to play.
+        audioSource.clip = music;
+        audioSource.loop = true;
 
         if (music && isMusicOn)
         {
             Debug.Log("Playing clip: " + music);
-            audioSource.clip = music;
-            audioSource.loop = true;
             audioSource.Play();
         }
     }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using Firebase.Unity.Editor;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -27,8 +28,8 @@ public class PartyPlayManager : MonoBehaviour
     [SerializeField] Button lobby6Button;
 
     /// <summary>
-    /// These flags are set from ContinueWith callbacks, which do not run on the main thread, and
-    /// Update applies them to the UI on the main thread.
+    /// These flags are set by the button handlers and their callbacks, and Update applies them to
+    /// the UI on the main thread.
     /// </summary>
     bool hasStatusTextChanged = false;
     String statusText;
@@ -277,7 +278,7 @@ public class PartyPlayManager : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
                         .GetReference("partyPlay/" + createPartyTextStr)
-                        .GetValueAsync().ContinueWith(task =>
+                        .GetValueAsync().ContinueWithOnMainThread(task =>
                         {
                             if (task.IsFaulted)
                             {
@@ -332,8 +333,7 @@ public class PartyPlayManager : MonoBehaviour
         else
         {
             Debug.Log("Response: " + request.downloadHandler.text);
-            // Only 200 and 421 update the status and buttons; any other status leaves the waiting
-            // message shown with the buttons disabled.
+            // Any status but 200 is an error to report; the buttons are enabled again either way.
             if (request.responseCode == 200)
             {
                 hasButtonActivationChanged = true;
@@ -341,7 +341,7 @@ public class PartyPlayManager : MonoBehaviour
                 hasStatusTextChanged = true;
                 statusText = "Your game was created successfully.";
             }
-            else if (request.responseCode == 421)
+            else
             {
                 hasButtonActivationChanged = true;
                 isButtonsActive = true;
@@ -349,6 +349,7 @@ public class PartyPlayManager : MonoBehaviour
                 statusText = "There was an error creating the game code. Please try again later.";
             }
         }
+        request.Dispose();
     }
 
     public void OnJoinPrivateButtonPress()
@@ -372,13 +373,15 @@ public class PartyPlayManager : MonoBehaviour
         {
             FirebaseDatabase.DefaultInstance
                         .GetReference("partyPlay/" + joinPartyStr)
-                        .GetValueAsync().ContinueWith(task =>
+                        .GetValueAsync().ContinueWithOnMainThread(task =>
                         {
-                            // On a fault only a log entry is written; the status and buttons stay
-                            // as set above.
                             if (task.IsFaulted)
                             {
                                 Debug.LogError("There was an error connecting to the DB");
+                                hasStatusTextChanged = true;
+                                statusText = "There was a network error. Check your connection and try again.";
+                                hasButtonActivationChanged = true;
+                                isButtonsActive = true;
                             }
                             else if (task.IsCompleted)
                             {

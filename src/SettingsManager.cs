@@ -1,4 +1,5 @@
 using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -91,7 +92,7 @@ public class SettingsManager : MonoBehaviour
             FirebaseDatabase
                 .DefaultInstance
                 .GetReference(dbPath)
-                .GetValueAsync().ContinueWith(task =>
+                .GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (task.IsFaulted)
                 {

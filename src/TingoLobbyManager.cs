@@ -1,4 +1,5 @@
 using Firebase.Database;
+using Firebase.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -213,6 +214,8 @@ public class TingoLobbyManager : MonoBehaviour
         }
         firebaseManager.UpdateDisplayName(playerName);
       }
+      // The name is this player's key under playerTimes, where the database forbids these characters.
+      playerName = System.Text.RegularExpressions.Regex.Replace(playerName, "[.#$\\[\\]/]", "_");
     } else {
       Debug.LogError((object)(this.gameObject + " couldn't find FirebaseManager"));
     }
@@ -406,7 +409,7 @@ public class TingoLobbyManager : MonoBehaviour
 
   private void SubscribeToOpenGame()
   {
-    FirebaseDatabase.DefaultInstance.GetReference("multigames/" + gameName + "/gameStartTime").GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> startTimeTask) {
+    FirebaseDatabase.DefaultInstance.GetReference("multigames/" + gameName + "/gameStartTime").GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> startTimeTask) {
       if (startTimeTask.IsFaulted) {
         lobbyCountDownText.text = "There was an error finding the next open game. Please try again later.";
       } else if (startTimeTask.IsCompleted) {
@@ -426,7 +429,7 @@ public class TingoLobbyManager : MonoBehaviour
   {
     roundStartPlayerCount = 0;
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerTimes/" + roundNumberWord : "partyPlay/" + gameName + "/playerTimes/" + roundNumberWord;
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         Debug.LogError((object)"There was an error fetching round player count from DB");
       } else if (task.IsCompleted) {
@@ -582,7 +585,7 @@ if (!spectatorMode) {
   private void FetchPlayerTimesFromDB()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerTimes/" + roundNumberWord : "partyPlay/" + gameName + "/playerTimes/" + roundNumberWord;
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).OrderByValue().GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).OrderByValue().GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         Debug.LogError((object)"There was an error fetching times from db");
         statsCountDownText.text = "There was an error getting the player times. Please try again later.";
@@ -669,7 +672,7 @@ if (!spectatorMode) {
 
   private void SubscribeToPartyPlayGame()
   {
-    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error joining the game. Please try again later.";
       } else if (task.IsCompleted) {
@@ -679,7 +682,7 @@ if (!spectatorMode) {
           isHost = true;
           hostStartButtonObject.SetActive(true);
         }
-        FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/gameStartTime").GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> startTimeTask) {
+        FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/gameStartTime").GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> startTimeTask) {
           if (startTimeTask.IsFaulted) {
             lobbyCountDownText.text = "There was an error finding the next open game. Please try again later.";
           } else if (startTimeTask.IsCompleted) {
@@ -727,6 +730,7 @@ if (!spectatorMode) {
     RemoveInitialPlayerTime();
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerCount" : "partyPlay/" + gameName + "/playerCount";
     FirebaseDatabase.DefaultInstance.GetReference(database_string).ValueChanged -= HandlePlayerCountValueChanged;
+    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/gameStartIn30").ValueChanged -= HandleGameStartIn30ValueChanged;
     levelManager.LoadLevel("01 Main Menu");
   }
 
@@ -734,6 +738,7 @@ if (!spectatorMode) {
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerCount" : "partyPlay/" + gameName + "/playerCount";
     FirebaseDatabase.DefaultInstance.GetReference(database_string).ValueChanged -= HandlePlayerCountValueChanged;
+    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/gameStartIn30").ValueChanged -= HandleGameStartIn30ValueChanged;
     if (!isPublicGame && isGameWinner) {
       ResetPrivateLobby();
     } else {
@@ -743,7 +748,7 @@ if (!spectatorMode) {
 
   public void ResetPrivateLobby()
   {
-    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/hostId").GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/hostId").GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         Debug.LogError((object)"There was an error getting the host's ID");
       } else if (task.IsCompleted) {
@@ -765,15 +770,17 @@ if (!spectatorMode) {
     yield return request.SendWebRequest();
     if (request.isNetworkError) {
       Debug.LogError((object)("Something went wrong, and returned error: " + request.error));
+      levelManager.LoadLevel("01 Main Menu");
     } else {
       Debug.Log((object)("Response: " + request.downloadHandler.text));
       if (request.responseCode == 200) {
         levelManager.LoadLevel("01 Main Menu");
-      } else if (request.responseCode == 421) {
+      } else {
         levelManager.LoadLevel("01 Main Menu");
         Debug.LogError((object)"There was an error creating the game code. Please try again later.");
       }
     }
+    request.Dispose();
   }
 
   public void OnToggleSpectatorModePress()
@@ -809,6 +816,8 @@ if (!spectatorMode) {
             resultCallback = HandleShowResult
           };
           Advertisement.Show("rewardedVideo", options);
+        } else {
+          levelManager.LoadLevel("01 Main Menu");
         }
       } else {
         levelManager.LoadLevel("01 Main Menu");
@@ -941,7 +950,7 @@ if (!spectatorMode) {
   private void GetRound1Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round1Words" : "partyPlay/" + gameName + "/round1Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -958,7 +967,7 @@ if (!spectatorMode) {
   private void GetRound2Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round2Words" : "partyPlay/" + gameName + "/round2Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -975,7 +984,7 @@ if (!spectatorMode) {
   private void GetRound3Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round3Words" : "partyPlay/" + gameName + "/round3Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -992,7 +1001,7 @@ if (!spectatorMode) {
   private void GetRound4Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round4Words" : "partyPlay/" + gameName + "/round4Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1009,7 +1018,7 @@ if (!spectatorMode) {
   private void GetRound5Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round5Words" : "partyPlay/" + gameName + "/round5Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1026,7 +1035,7 @@ if (!spectatorMode) {
   private void GetRound6Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round6Words" : "partyPlay/" + gameName + "/round6Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1043,7 +1052,7 @@ if (!spectatorMode) {
   private void GetRound7Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round7Words" : "partyPlay/" + gameName + "/round7Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1060,7 +1069,7 @@ if (!spectatorMode) {
   private void GetRound8Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round8Words" : "partyPlay/" + gameName + "/round8Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1077,7 +1086,7 @@ if (!spectatorMode) {
   private void GetRound9Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round9Words" : "partyPlay/" + gameName + "/round9Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1094,7 +1103,7 @@ if (!spectatorMode) {
   private void GetRound10Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round10Words" : "partyPlay/" + gameName + "/round10Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1111,7 +1120,7 @@ if (!spectatorMode) {
   private void GetRound11Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round11Words" : "partyPlay/" + gameName + "/round11Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1128,7 +1137,7 @@ if (!spectatorMode) {
   private void GetRound12Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round12Words" : "partyPlay/" + gameName + "/round12Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1145,7 +1154,7 @@ if (!spectatorMode) {
   private void GetRound13Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round13Words" : "partyPlay/" + gameName + "/round13Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1162,7 +1171,7 @@ if (!spectatorMode) {
   private void GetRound14Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round14Words" : "partyPlay/" + gameName + "/round14Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1179,7 +1188,7 @@ if (!spectatorMode) {
   private void GetRound15Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round15Words" : "partyPlay/" + gameName + "/round15Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1196,7 +1205,7 @@ if (!spectatorMode) {
   private void GetRound16Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round16Words" : "partyPlay/" + gameName + "/round16Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1213,7 +1222,7 @@ if (!spectatorMode) {
   private void GetRound17Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round17Words" : "partyPlay/" + gameName + "/round17Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1230,7 +1239,7 @@ if (!spectatorMode) {
   private void GetRound18Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round18Words" : "partyPlay/" + gameName + "/round18Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1247,7 +1256,7 @@ if (!spectatorMode) {
   private void GetRound19Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round19Words" : "partyPlay/" + gameName + "/round19Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1264,7 +1273,7 @@ if (!spectatorMode) {
   private void GetRound20Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round20Words" : "partyPlay/" + gameName + "/round20Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1281,7 +1290,7 @@ if (!spectatorMode) {
   private void GetRound21Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round21Words" : "partyPlay/" + gameName + "/round21Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1298,7 +1307,7 @@ if (!spectatorMode) {
   private void GetRound22Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round22Words" : "partyPlay/" + gameName + "/round22Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1315,7 +1324,7 @@ if (!spectatorMode) {
   private void GetRound23Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round23Words" : "partyPlay/" + gameName + "/round23Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1332,7 +1341,7 @@ if (!spectatorMode) {
   private void GetRound24Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round24Words" : "partyPlay/" + gameName + "/round24Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
@@ -1349,7 +1358,7 @@ if (!spectatorMode) {
   private void GetRound25Words()
   {
     string database_string = isPublicGame ? "multigames/" + gameName + "/round25Words" : "partyPlay/" + gameName + "/round25Words";
-    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWith(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
+    FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {

@@ -154,6 +154,9 @@ namespace UnityEngine
             new Task(action).Start(scheduler);
         }
 
+        /// <summary>The loop's scheduler: a task's continuation given it runs on the loop's thread.</summary>
+        internal static TaskScheduler MainThread => scheduler;
+
         internal static void RequestLoad(string name)
         {
             if (!scenes.ContainsKey(name))

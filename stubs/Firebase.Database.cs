@@ -1,7 +1,8 @@
 // Stand-in for Firebase Realtime Database: a small working database in memory. It starts empty, or
 // from the JSON export named by the setting FIREBASE_DATABASE_JSON. Values come back the way
 // Firebase gives them (whole numbers as long, maps as Dictionary<string, object>, a node keyed 0..n-1
-// as List<object>), and ValueChanged handlers are raised on the engine's loop.
+// as List<object>), and ValueChanged handlers are raised on the engine's loop, as are the
+// continuations given to ContinueWithOnMainThread.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +18,18 @@ namespace Firebase
     {
         public FirebaseException(string message) : base(message)
         {
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        /// <summary>Runs the continuation on the engine's loop, as Firebase runs it on Unity's main thread.</summary>
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, Engine.MainThread);
         }
     }
 }

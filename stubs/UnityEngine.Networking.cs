@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Networking. There is no network here: a request reaches the game
 // server's stand-in (GameServer.cs) where that serves its address, and otherwise ends as a network
 // error.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -33,7 +34,7 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
@@ -78,6 +79,11 @@ namespace UnityEngine.Networking
                 error = "Cannot resolve destination host";
             }
             return new UnityWebRequestAsyncOperation { isDone = true };
+        }
+
+        /// <summary>Unity frees the request's native memory here; this one holds none.</summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's object model (UnityEngine.Object, GameObject, Transform,
 // Component, MonoBehaviour). The engine is not rebuilt: this holds only what the game's scripts and
-// the example call, and runs their Awake, Start, Update and coroutines the way Unity does, driven
-// by Engine (Engine.cs).
+// the example call, and runs their Awake, Start, Update, OnDestroy and coroutines the way Unity
+// does, driven by Engine (Engine.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -197,6 +197,10 @@ namespace UnityEngine
             foreach (Component component in components)
             {
                 component.destroyed = true;
+                if (component is MonoBehaviour behaviour && behaviour.awoken)
+                {
+                    behaviour.RunMessage("OnDestroy");
+                }
             }
             foreach (Transform child in transform.children)
             {

@@ -17,8 +17,8 @@ static class Game
 {
     public static StringWriter Log { get; private set; }
 
-    /// <summary>seedJson: the database's export that other players and the server wrote.</summary>
-    public static void Launch(string seedJson = null, string facebookAccount = null)
+    /// <summary>seedJson: the database's export that other players and the server wrote; musicOn: the setting an earlier launch kept.</summary>
+    public static void Launch(string seedJson = null, string facebookAccount = null, bool musicOn = true)
     {
         string seedFile = null;
         if (seedJson != null)
@@ -31,6 +31,10 @@ static class Game
         Log = new StringWriter();
         Console.SetError(Log);
         Engine.Reset();
+        if (!musicOn)
+        {
+            PlayerPrefsManager.SetMusicSetting(false);
+        }
         SetStatic(typeof(MusicManager), "spawned", false);
         SetStatic(typeof(FirebaseManager), "spawned", false);
         SetStatic(typeof(Purchaser), "m_StoreController", null);

@@ -108,6 +108,21 @@ public class GameplayTests
     }
 
     [Fact]
+    public void Job20_ANameWithACharacterThatKeysForbidIsRanked()
+    {
+        Launch(facebookAccount: "AC/DC Fan <fan@example.com>");
+        Click("FBScript.FBlogin");
+        Wait(0.1f);
+        JoinPublicGame();
+        WaitForRound();
+        Wait(2f);
+        TypeFirstRow();
+        Wait(18f + 8.1f);
+        Assert.Equal("You ranked 1 out of 1", Text("Round Results"));
+        Assert.Equal("AC_DC Fan", Text("Winner Name 1"));
+    }
+
+    [Fact]
     public void Job21_SpectatorModeTakesThePlayerOutAndBack()
     {
         Launch();

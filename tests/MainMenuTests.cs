@@ -147,7 +147,9 @@ public class MainMenuTests
             Click("MenuManager.Close" + menu + "Menu");
             Assert.Null(Shown(panel));
         }
-        Click("PartyPlayManager.ClosePublicLobbyMenu");
+        // Closed, the public games menu counts down no more: its hidden buttons' texts can't be found.
+        Wait(0.1f);
+        Assert.DoesNotContain("Exception", Log.ToString());
         Click("MenuManager.OpenPublicGamesMenu");
         Wait(0.1f);
         Assert.StartsWith("GAME BEGINS IN ", Text("Lobby 1 Button Text"));
@@ -184,6 +186,20 @@ public class MainMenuTests
         Assert.Equal(UserId, GUIUtility.systemCopyBuffer);
         Click("SettingsManager.OnClickTingoWebsiteLink");
         Assert.Contains("would open http://wordcardgame.example", Log.ToString());
+    }
+
+    [Fact]
+    public void Job09_MusicOffAtLaunchPlaysOnceTurnedOn()
+    {
+        Launch(musicOn: false);
+        AudioSource music = Get<AudioSource>("MusicManager");
+        Assert.False(music.isPlaying);
+        Click("MenuManager.OpenSettingsMenu");
+        Wait(0.1f);
+        Assert.Equal("MUSIC OFF", Text("Music Button Text"));
+        Click("SettingsManager.ToggleMusic");
+        Assert.True(music.isPlaying);
+        Assert.Equal("Main Menu Music", music.clip.name);
     }
 
     [Fact]
