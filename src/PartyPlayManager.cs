@@ -314,8 +314,8 @@ public class PartyPlayManager : MonoBehaviour
     {
         var request = new UnityWebRequest(url, "POST");
         byte[] bodyRaw = new UTF8Encoding().GetBytes(bodyJsonString);
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
         // Suspends the coroutine until the server replies or the transport fails.
         yield return request.SendWebRequest();

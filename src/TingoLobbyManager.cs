@@ -202,11 +202,11 @@ public class TingoLobbyManager : MonoBehaviour
     hasIncrementedPlayerCount = false;
     mDatabaseRef = FirebaseDatabase.DefaultInstance.RootReference;
     firebaseManager = FindObjectOfType<FirebaseManager>();
-    if ((bool)(UnityEngine.Object)firebaseManager) {
+    if (firebaseManager) {
       playerUserId = firebaseManager.GetUserId();
-      playerName = (playerName = firebaseManager.GetDisplayName());
+      playerName = firebaseManager.GetDisplayName();
       if (playerName == null || playerName == string.Empty) {
-        if ((UnityEngine.Object)FacebookManager.Instance != (UnityEngine.Object)null) {
+        if (FacebookManager.Instance != null) {
           playerName = FacebookManager.Instance.FirstName + " " + FacebookManager.Instance.LastName;
         }
         if (playerName == null || playerName.Trim().Length == 0) {
@@ -217,23 +217,23 @@ public class TingoLobbyManager : MonoBehaviour
       // The name is this player's key under playerTimes, where the database forbids these characters.
       playerName = System.Text.RegularExpressions.Regex.Replace(playerName, "[.#$\\[\\]/]", "_");
     } else {
-      Debug.LogError((object)(this.gameObject + " couldn't find FirebaseManager"));
+      Debug.LogError(this.gameObject + " couldn't find FirebaseManager");
     }
     cardManager = FindObjectOfType<CardManager>();
-    if (!(bool)(UnityEngine.Object)cardManager) {
-      Debug.LogError((object)(this.gameObject + " couldn't find CardManager"));
+    if (!cardManager) {
+      Debug.LogError(this.gameObject + " couldn't find CardManager");
     }
     levelManager = FindObjectOfType<LevelManager>();
-    if (!(bool)(UnityEngine.Object)levelManager) {
-      Debug.LogError((object)(this.gameObject + " couldn't find LeveleManager"));
+    if (!levelManager) {
+      Debug.LogError(this.gameObject + " couldn't find LeveleManager");
     }
     textInputManager = FindObjectOfType<TextInputManager>();
-    if (!(bool)(UnityEngine.Object)textInputManager) {
-      Debug.LogError((object)(this.gameObject + " couldn't find TextInputManager"));
+    if (!textInputManager) {
+      Debug.LogError(this.gameObject + " couldn't find TextInputManager");
     }
     winManager = FindObjectOfType<WinManager>();
-    if (!(bool)(UnityEngine.Object)winManager) {
-      Debug.LogError((object)(this.gameObject + " couldn't find WinManager"));
+    if (!winManager) {
+      Debug.LogError(this.gameObject + " couldn't find WinManager");
     }
     winnerNamesTextFields = winnerNamesParent.GetComponentsInChildren<Text>();
     winnerTimesTextFields = winnerTimesParent.GetComponentsInChildren<Text>();
@@ -370,7 +370,7 @@ public class TingoLobbyManager : MonoBehaviour
                 advancementText.text = "Congrats. You made it to the next round.";
                 break;
               default:
-                Debug.LogError((object)"DID NOT ADVANCE OR WIN");
+                Debug.LogError("DID NOT ADVANCE OR WIN");
                 break;
             }
           }
@@ -417,7 +417,7 @@ public class TingoLobbyManager : MonoBehaviour
         gameStartTime = int.Parse(text);
         DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         int num = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
-        Debug.LogWarning((object)("current_time: " + num));
+        Debug.LogWarning("current_time: " + num);
         remainingTime = gameStartTime - num;
         SubscribeToPlayerCountFromDB();
         GetRound1Words();
@@ -431,7 +431,7 @@ public class TingoLobbyManager : MonoBehaviour
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerTimes/" + roundNumberWord : "partyPlay/" + gameName + "/playerTimes/" + roundNumberWord;
     FirebaseDatabase.DefaultInstance.GetReference(database_string).GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
-        Debug.LogError((object)"There was an error fetching round player count from DB");
+        Debug.LogError("There was an error fetching round player count from DB");
       } else if (task.IsCompleted) {
         foreach (DataSnapshot child in task.Result.Children) {
           roundStartPlayerCount++;
@@ -449,7 +449,7 @@ public class TingoLobbyManager : MonoBehaviour
   private void HandlePlayerCountValueChanged(object sender, ValueChangedEventArgs args)
   {
     if (args.DatabaseError != null) {
-      Debug.LogError((object)args.DatabaseError.Message);
+      Debug.LogError(args.DatabaseError.Message);
       return;
     }
     initialPlayerCount = int.Parse(args.Snapshot.Value.ToString());
@@ -458,7 +458,7 @@ public class TingoLobbyManager : MonoBehaviour
       ChangePlayerCount(addPlayer: true);
       LogInitialPlayerTime();
     } else {
-      Debug.LogWarning((object)("The value of the playerCount changed to " + initialPlayerCount));
+      Debug.LogWarning("The value of the playerCount changed to " + initialPlayerCount);
     }
   }
 
@@ -564,7 +564,7 @@ if (!spectatorMode) {
   {
     remainingTime = 5f;
     roundTime = 0f;
-    levelStartCountDownContainer.SetActive(value: !spectatorMode);
+    levelStartCountDownContainer.SetActive(!spectatorMode);
     statsCanvas.SetActive(false);
     if (!spectatorMode) {
       textInputManager.ClearTextInput();
@@ -587,7 +587,7 @@ if (!spectatorMode) {
     string database_string = isPublicGame ? "multigames/" + gameName + "/playerTimes/" + roundNumberWord : "partyPlay/" + gameName + "/playerTimes/" + roundNumberWord;
     FirebaseDatabase.DefaultInstance.GetReference(database_string).OrderByValue().GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
-        Debug.LogError((object)"There was an error fetching times from db");
+        Debug.LogError("There was an error fetching times from db");
         statsCountDownText.text = "There was an error getting the player times. Please try again later.";
       } else if (task.IsCompleted) {
         int num = 0;
@@ -703,14 +703,14 @@ if (!spectatorMode) {
   private void HandleGameStartIn30ValueChanged(object sender, ValueChangedEventArgs args)
   {
     if (args.DatabaseError != null) {
-      Debug.LogError((object)args.DatabaseError.Message);
+      Debug.LogError(args.DatabaseError.Message);
       return;
     }
     string startValue = args.Snapshot.Value.ToString().ToLower();
     if (!(startValue == "false")) {
       DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
       int num = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
-      Debug.LogWarning((object)("current_time: " + num));
+      Debug.LogWarning("current_time: " + num);
       gameStartTime = num + 30;
       remainingTime = gameStartTime - num;
     }
@@ -721,7 +721,7 @@ if (!spectatorMode) {
     mDatabaseRef.Child("partyPlay").Child(gameName).Child("gameInProgress")
       .SetValueAsync(1);
     mDatabaseRef.Child("partyPlay").Child(gameName).Child("gameStartIn30")
-      .SetValueAsync(value: true);
+      .SetValueAsync(true);
   }
 
   public void ExitLobby()
@@ -750,7 +750,7 @@ if (!spectatorMode) {
   {
     FirebaseDatabase.DefaultInstance.GetReference("partyPlay/" + gameName + "/hostId").GetValueAsync().ContinueWithOnMainThread(delegate(System.Threading.Tasks.Task<DataSnapshot> task) {
       if (task.IsFaulted) {
-        Debug.LogError((object)"There was an error getting the host's ID");
+        Debug.LogError("There was an error getting the host's ID");
       } else if (task.IsCompleted) {
         string text = task.Result.Value.ToString();
         string url = "https://functions.example/createPrivateGameCode";
@@ -769,15 +769,15 @@ if (!spectatorMode) {
     request.SetRequestHeader("Content-Type", "application/json");
     yield return request.SendWebRequest();
     if (request.isNetworkError) {
-      Debug.LogError((object)("Something went wrong, and returned error: " + request.error));
+      Debug.LogError("Something went wrong, and returned error: " + request.error);
       levelManager.LoadLevel("01 Main Menu");
     } else {
-      Debug.Log((object)("Response: " + request.downloadHandler.text));
+      Debug.Log("Response: " + request.downloadHandler.text);
       if (request.responseCode == 200) {
         levelManager.LoadLevel("01 Main Menu");
       } else {
         levelManager.LoadLevel("01 Main Menu");
-        Debug.LogError((object)"There was an error creating the game code. Please try again later.");
+        Debug.LogError("There was an error creating the game code. Please try again later.");
       }
     }
     request.Dispose();
@@ -831,13 +831,13 @@ if (!spectatorMode) {
   {
     switch (result) {
       case ShowResult.Finished:
-        Debug.Log((object)"The ad was successfully shown.");
+        Debug.Log("The ad was successfully shown.");
         break;
       case ShowResult.Skipped:
-        Debug.Log((object)"The ad was skipped before reaching the end.");
+        Debug.Log("The ad was skipped before reaching the end.");
         break;
       case ShowResult.Failed:
-        Debug.LogError((object)"The ad failed to be shown.");
+        Debug.LogError("The ad failed to be shown.");
         break;
     }
     levelManager.LoadLevel("01 Main Menu");
