@@ -335,10 +335,10 @@ public class TingoLobbyManager : MonoBehaviour
         remainingTime = 15f;
       }
     } else if (currentState == LOBBY_STATE.AFTERROUND) {
-      int num = (int)Math.Ceiling(roundStartPlayerCount / 2f);
-      if (num < 10) {
-        if (num > 0) {
-          roundCutoffs[num - 1].SetActive(true);
+      int advancingPlayerCount = (int)Math.Ceiling(roundStartPlayerCount / 2f);
+      if (advancingPlayerCount < 10) {
+        if (advancingPlayerCount > 0) {
+          roundCutoffs[advancingPlayerCount - 1].SetActive(true);
         }
       } else {
         roundCutoffs[9].SetActive(true);
@@ -413,12 +413,11 @@ public class TingoLobbyManager : MonoBehaviour
       if (startTimeTask.IsFaulted) {
         lobbyCountDownText.text = "There was an error finding the next open game. Please try again later.";
       } else if (startTimeTask.IsCompleted) {
-        string text = startTimeTask.Result.Value.ToString();
-        gameStartTime = int.Parse(text);
-        DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        int num = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
-        Debug.LogWarning("current_time: " + num);
-        remainingTime = gameStartTime - num;
+        gameStartTime = int.Parse(startTimeTask.Result.Value.ToString());
+        DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        int current_time = (int)(DateTime.UtcNow - epochStart).TotalSeconds;
+        Debug.LogWarning("current_time: " + current_time);
+        remainingTime = gameStartTime - current_time;
         SubscribeToPlayerCountFromDB();
         GetRound1Words();
       }
@@ -464,22 +463,22 @@ public class TingoLobbyManager : MonoBehaviour
 
   private void ChangePlayerCount(bool addPlayer)
   {
-    string text = isPublicGame ? "multigames/" + gameName + "/playerCount" : "partyPlay/" + gameName + "/playerCount";
+    string database_string = isPublicGame ? "multigames/" + gameName + "/playerCount" : "partyPlay/" + gameName + "/playerCount";
     if (!addPlayer && !hasDecrementedPlayerCount) {
       hasDecrementedPlayerCount = true;
-      FirebaseDatabase.DefaultInstance.GetReference(text).RunTransaction(delegate(MutableData mutableData)
+      FirebaseDatabase.DefaultInstance.GetReference(database_string).RunTransaction(delegate(MutableData mutableData)
       {
-        int num = int.Parse(mutableData.Value.ToString());
-        num--;
-        mutableData.Value = num;
+        int playerCount = int.Parse(mutableData.Value.ToString());
+        playerCount--;
+        mutableData.Value = playerCount;
         return TransactionResult.Success(mutableData);
       });
     } else if (addPlayer) {
-      FirebaseDatabase.DefaultInstance.GetReference(text).RunTransaction(delegate(MutableData mutableData)
+      FirebaseDatabase.DefaultInstance.GetReference(database_string).RunTransaction(delegate(MutableData mutableData)
       {
-        int num2 = int.Parse(mutableData.Value.ToString());
-        num2++;
-        mutableData.Value = num2;
+        int playerCount = int.Parse(mutableData.Value.ToString());
+        playerCount++;
+        mutableData.Value = playerCount;
         return TransactionResult.Success(mutableData);
       });
     }
@@ -590,7 +589,7 @@ if (!spectatorMode) {
         Debug.LogError("There was an error fetching times from db");
         statsCountDownText.text = "There was an error getting the player times. Please try again later.";
       } else if (task.IsCompleted) {
-        int num = 0;
+        int rank = 0;
         if (roundTime <= 0f && !spectatorMode) {
           didNotBingo = true;
           playerRank = roundStartPlayerCount;
@@ -606,15 +605,14 @@ if (!spectatorMode) {
             playerAdvancementStatus = ADVANCEMENT_STATUS.ADVANCED;
           }
         }
-        DataSnapshot result = task.Result;
-        foreach (DataSnapshot item in result.Children) {
-          if (num < 10) {
-            winnersKeys[num] = item.Key;
-            winnersValues[num] = item.Value.ToString();
+        foreach (DataSnapshot item in task.Result.Children) {
+          if (rank < 10) {
+            winnersKeys[rank] = item.Key;
+            winnersValues[rank] = item.Value.ToString();
           }
-          num++;
+          rank++;
           if (item.Key == playerName && item.Value.ToString() != "DNF") {
-            playerRank = num;
+            playerRank = rank;
             hasGotPlayerRank = true;
             if (playerRank <= Math.Ceiling(roundStartPlayerCount / 2f)) {
               //Number of bingos
@@ -647,26 +645,26 @@ if (!spectatorMode) {
     textInputManager.DeactivateTextInput();
     roundTime = 20f - remainingTime;
     roundTime = Mathf.Round(roundTime * 100f) / 100f;
-    double num = Math.Round(roundTime, 2);
+    double loggedTime = Math.Round(roundTime, 2);
     if (isPublicGame) {
       mDatabaseRef.Child("multigames").Child(gameName).Child("playerTimes")
         .Child(roundNumberWord)
         .Child(playerName)
-        .SetValueAsync(num);
+        .SetValueAsync(loggedTime);
     } else {
       mDatabaseRef.Child("partyPlay").Child(gameName).Child("playerTimes")
         .Child(roundNumberWord)
         .Child(playerName)
-        .SetValueAsync(num);
+        .SetValueAsync(loggedTime);
     }
   }
 
   public void OnLobbyNameButtonPress()
   {
-    Image component = lobbyNameButton.GetComponent<Image>();
-    Color color = component.color;
+    Image buttonImage = lobbyNameButton.GetComponent<Image>();
+    Color color = buttonImage.color;
     color.a = 1f;
-    component.color = color;
+    buttonImage.color = color;
     lobbyNameText.color = color;
   }
 
@@ -676,9 +674,9 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error joining the game. Please try again later.";
       } else if (task.IsCompleted) {
-        IDictionary<string, object> dictionary = (IDictionary<string, object>)task.Result.Value;
-        string text = (string)dictionary["hostId"];
-        if (playerUserId == text) {
+        IDictionary<string, object> gameData = (IDictionary<string, object>)task.Result.Value;
+        string hostId = (string)gameData["hostId"];
+        if (playerUserId == hostId) {
           isHost = true;
           hostStartButtonObject.SetActive(true);
         }
@@ -708,11 +706,11 @@ if (!spectatorMode) {
     }
     string startValue = args.Snapshot.Value.ToString().ToLower();
     if (!(startValue == "false")) {
-      DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-      int num = (int)(DateTime.UtcNow - dateTime).TotalSeconds;
-      Debug.LogWarning("current_time: " + num);
-      gameStartTime = num + 30;
-      remainingTime = gameStartTime - num;
+      DateTime epochStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+      int current_time = (int)(DateTime.UtcNow - epochStart).TotalSeconds;
+      Debug.LogWarning("current_time: " + current_time);
+      gameStartTime = current_time + 30;
+      remainingTime = gameStartTime - current_time;
     }
   }
 
@@ -752,9 +750,9 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         Debug.LogError("There was an error getting the host's ID");
       } else if (task.IsCompleted) {
-        string text = task.Result.Value.ToString();
+        string hostId = task.Result.Value.ToString();
         string url = "https://functions.example/createPrivateGameCode";
-        string bodyJsonString = "{\"privateCode\":\"" + gameName + "\", \"hostId\":\"" + text + "\"}";
+        string bodyJsonString = "{\"privateCode\":\"" + gameName + "\", \"hostId\":\"" + hostId + "\"}";
         StartCoroutine(CreatePrivateGameCode(url, bodyJsonString));
       }
     });
@@ -785,10 +783,10 @@ if (!spectatorMode) {
 
   public void OnToggleSpectatorModePress()
   {
-    Image component = spectatorButton.GetComponent<Image>();
-    Color color = component.color;
+    Image buttonImage = spectatorButton.GetComponent<Image>();
+    Color color = buttonImage.color;
     color.a = 1f;
-    component.color = color;
+    buttonImage.color = color;
     spectatorMode = !spectatorMode;
     textInputManager.ToggleSpectatorMode(spectatorMode);
     practiceContainer.SetActive(false);
@@ -954,10 +952,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round1Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round1Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round1Words, 1);
       }
@@ -971,10 +967,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round2Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round2Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round2Words, 2);
       }
@@ -988,10 +982,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round3Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round3Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round3Words, 3);
       }
@@ -1005,10 +997,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round4Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round4Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round4Words, 4);
       }
@@ -1022,10 +1012,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round5Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round5Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round5Words, 5);
       }
@@ -1039,10 +1027,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round6Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round6Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round6Words, 6);
       }
@@ -1056,10 +1042,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round7Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round7Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round7Words, 7);
       }
@@ -1073,10 +1057,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round8Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round8Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round8Words, 8);
       }
@@ -1090,10 +1072,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round9Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round9Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round9Words, 9);
       }
@@ -1107,10 +1087,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round10Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round10Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round10Words, 10);
       }
@@ -1124,10 +1102,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round11Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round11Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round11Words, 11);
       }
@@ -1141,10 +1117,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round12Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round12Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round12Words, 12);
       }
@@ -1158,10 +1132,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round13Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round13Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round13Words, 13);
       }
@@ -1175,10 +1147,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round14Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round14Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round14Words, 14);
       }
@@ -1192,10 +1162,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round15Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round15Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round15Words, 15);
       }
@@ -1209,10 +1177,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round16Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round16Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round16Words, 16);
       }
@@ -1226,10 +1192,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round17Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round17Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round17Words, 17);
       }
@@ -1243,10 +1207,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round18Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round18Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round18Words, 18);
       }
@@ -1260,10 +1222,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round19Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round19Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round19Words, 19);
       }
@@ -1277,10 +1237,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round20Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round20Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round20Words, 20);
       }
@@ -1294,10 +1252,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round21Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round21Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round21Words, 21);
       }
@@ -1311,10 +1267,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round22Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round22Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round22Words, 22);
       }
@@ -1328,10 +1282,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round23Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round23Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round23Words, 23);
       }
@@ -1345,10 +1297,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round24Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round24Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round24Words, 24);
       }
@@ -1362,10 +1312,8 @@ if (!spectatorMode) {
       if (task.IsFaulted) {
         lobbyCountDownText.text = "There was an error getting the word list. Please try again later.";
       } else if (task.IsCompleted) {
-        List<object> obj = (List<object>)task.Result.Value;
-        foreach (object item in obj) {
-          string item2 = item.ToString();
-          round25Words.Add(item2);
+        foreach (object item in (List<object>)task.Result.Value) {
+          round25Words.Add(item.ToString());
         }
         cardManager.SetRoundWords(round25Words, 25);
       }
