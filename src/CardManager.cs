@@ -39,7 +39,7 @@ public class CardManager : MonoBehaviour {
 	List<string> round25Words;
 
 	FirebaseManager firebaseManager;
-	WinManager winManger;
+	WinManager winManager;
 
 	/// <summary>
 	/// One flag per square, in the same row-major order as cardTextFields, for the current round
@@ -65,13 +65,13 @@ public class CardManager : MonoBehaviour {
 	void Start () {
 		firebaseManager = FindObjectOfType<FirebaseManager>();
 		// A missing manager is only logged; Start carries on, and BlockCardNumber later needs
-		// winManger to be set.
+		// winManager to be set.
 		if(!firebaseManager) {
 			Debug.LogError(this.gameObject + " couldn't find FirebaseManager");
 		}
 
-		winManger = FindObjectOfType<WinManager>();
-		if(!winManger)
+		winManager = FindObjectOfType<WinManager>();
+		if(!winManager)
 		{
 			Debug.LogError(this.gameObject + " couldn't find WinManager");
 		}
@@ -456,7 +456,7 @@ public class CardManager : MonoBehaviour {
 						daubArray[position] = true;
 						// WinManager is told about each square only once per round, after
 						// daubArray marks it.
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -470,7 +470,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -484,7 +484,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -498,7 +498,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -512,7 +512,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -526,7 +526,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -540,7 +540,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -554,7 +554,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break; 
@@ -568,7 +568,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break; 
@@ -582,7 +582,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -596,7 +596,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -610,7 +610,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -624,7 +624,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -638,7 +638,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -652,7 +652,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -666,7 +666,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -680,7 +680,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -694,7 +694,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -708,7 +708,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -722,7 +722,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -736,7 +736,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -750,7 +750,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -764,7 +764,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -778,7 +778,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
@@ -792,7 +792,7 @@ public class CardManager : MonoBehaviour {
 						int yPos = position%5;
 						cardAnimators[position].SetBool("isFlashing",true);
 						daubArray[position] = true;
-						winManger.addDaubToWin(xPos,yPos);
+						winManager.addDaubToWin(xPos,yPos);
 					}
 				}
 				break;
