@@ -1,5 +1,5 @@
 /// <summary>
-/// Stored through PlayerPrefsManager.SetPartyGame; TingoLobbyManager reads 1 as a public game.
+/// Stored through PlayerPrefsManager.SetPartyGame; TingoLobbyManager reads it back through GetPartyGame.
 /// </summary>
 public enum GamePlayType
 {

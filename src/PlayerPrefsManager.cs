@@ -90,9 +90,9 @@ public class PlayerPrefsManager : MonoBehaviour
         return PlayerPrefs.GetString(GAME_NAME);
     }
 
-    public static void SetPartyGame(int isPartyPlay)
+    public static void SetPartyGame(int gamePlayType)
     {
-        PlayerPrefs.SetInt(PARTY_PLAY, isPartyPlay);
+        PlayerPrefs.SetInt(PARTY_PLAY, gamePlayType);
     }
 
     public static int GetPartyGame()

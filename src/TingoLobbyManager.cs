@@ -241,7 +241,7 @@ public class TingoLobbyManager : MonoBehaviour
     countDownAnimator = countDownObject.GetComponentInChildren<Animator>();
     countDownAudio = countDownObject.GetComponentInChildren<AudioSource>();
     gameName = PlayerPrefsManager.GetGameName();
-    isPublicGame = PlayerPrefsManager.GetPartyGame() == 1;
+    isPublicGame = PlayerPrefsManager.GetPartyGame() == (int)GamePlayType.Public;
     if (isPublicGame) {
       SubscribeToOpenGame();
     } else {
